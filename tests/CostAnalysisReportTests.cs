@@ -17,10 +17,10 @@ public class CostAnalysisReportTests
             .Select(o => (o.Groups[1].Success ? "*" : "") + o.Groups[2].Value + ":" + WebUtility.HtmlDecode(o.Groups[3].Value)).ToList();
     }
 
-    // The report's rows, each row's cells joined by '|'.
+    // The report table's rows, each row's cells joined by '|'.
     private static List<string> Rows(string html)
     {
-        return Regex.Matches(html, "<tr[^>]*>(.*?)</tr>")
+        return Regex.Matches(html.Substring(html.IndexOf("<table class='adminlist'>")), "<tr[^>]*>(.*?)</tr>")
             .Select(r => string.Join("|", Regex.Matches(r.Groups[1].Value, "<td[^>]*>(.*?)</td>").Select(c => c.Groups[1].Value)))
             .Where(r => r != "").ToList();
     }
