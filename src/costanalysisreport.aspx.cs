@@ -604,7 +604,7 @@ public class Inventory_CostAnalysisReport : System.Web.UI.Page
                 if (filterRow.GetUpperBound(0) >= 0)
                 {
                     tbl += "<tr>";
-                    tbl += "<td colspan='7' align='left'>" + rsDepartment.Rows[d]["DepartmentCode"].ToString() + " : " + rsDepartment.Rows[d]["DepartmentName"].ToString() + "</td>";
+                    tbl += "<td colspan='7' align='left'>" + System.Web.HttpUtility.HtmlEncode(rsDepartment.Rows[d]["DepartmentCode"].ToString()) + " : " + System.Web.HttpUtility.HtmlEncode(rsDepartment.Rows[d]["DepartmentName"].ToString()) + "</td>";
                     tbl += "</tr>";
 
                     for (int i = 0; i < filterRow.Length; i++)
@@ -655,10 +655,10 @@ public class Inventory_CostAnalysisReport : System.Web.UI.Page
                         }
 
                         tbl += "<tr>";
-                        tbl += "<td align='left'>" + filterRow[i]["MaterialCode"].ToString() + "</td>";
-                        tbl += "<td align='left'>" + filterRow[i]["MaterialDeptCode"].ToString() + " : " + filterRow[i]["MaterialDeptName"].ToString() + "</td>";
-                        tbl += "<td align='left'>" + filterRow[i]["MaterialName"].ToString() + "</td>";
-                        tbl += "<td align='left'>" + filterRow[i]["UnitName"].ToString() + "</td>";
+                        tbl += "<td align='left'>" + System.Web.HttpUtility.HtmlEncode(filterRow[i]["MaterialCode"].ToString()) + "</td>";
+                        tbl += "<td align='left'>" + System.Web.HttpUtility.HtmlEncode(filterRow[i]["MaterialDeptCode"].ToString()) + " : " + System.Web.HttpUtility.HtmlEncode(filterRow[i]["MaterialDeptName"].ToString()) + "</td>";
+                        tbl += "<td align='left'>" + System.Web.HttpUtility.HtmlEncode(filterRow[i]["MaterialName"].ToString()) + "</td>";
+                        tbl += "<td align='left'>" + System.Web.HttpUtility.HtmlEncode(filterRow[i]["UnitName"].ToString()) + "</td>";
                         tbl += "<td align='right'>" + ProductAmount.ToString("#,##0") + "</td>";
                         tbl += "<td align='right'>" + avgCost.ToString("#,##0.00") + "</td>";
                         tbl += "<td align='right'>" + (ProductAmount * avgCost).ToString("#,##0.00") + "</td>";
@@ -739,7 +739,7 @@ public class Inventory_CostAnalysisReport : System.Web.UI.Page
                 if (filterRow.GetUpperBound(0) >= 0)
                 {
                     tbl += "<tr>";
-                    tbl += "<td colspan='7' align='left'>" + rsMaterial.Rows[m]["MaterialCode"].ToString() + "&nbsp;&nbsp;&nbsp;" + rsMaterial.Rows[m]["MaterialDeptCode"].ToString() + " : " + rsMaterial.Rows[m]["MaterialDeptName"].ToString() + "&nbsp;&nbsp;&nbsp;" + rsMaterial.Rows[m]["MaterialName"].ToString() + "&nbsp;&nbsp;&nbsp;" + rsMaterial.Rows[m]["UnitName"].ToString() + "</td>";
+                    tbl += "<td colspan='7' align='left'>" + System.Web.HttpUtility.HtmlEncode(rsMaterial.Rows[m]["MaterialCode"].ToString()) + "&nbsp;&nbsp;&nbsp;" + System.Web.HttpUtility.HtmlEncode(rsMaterial.Rows[m]["MaterialDeptCode"].ToString()) + " : " + System.Web.HttpUtility.HtmlEncode(rsMaterial.Rows[m]["MaterialDeptName"].ToString()) + "&nbsp;&nbsp;&nbsp;" + System.Web.HttpUtility.HtmlEncode(rsMaterial.Rows[m]["MaterialName"].ToString()) + "&nbsp;&nbsp;&nbsp;" + System.Web.HttpUtility.HtmlEncode(rsMaterial.Rows[m]["UnitName"].ToString()) + "</td>";
                     tbl += "</tr>";
 
                     for (int i = 0; i < filterRow.Length; i++)
@@ -790,7 +790,7 @@ public class Inventory_CostAnalysisReport : System.Web.UI.Page
                         }
 
                         tbl += "<tr>";
-                        tbl += "<td align='left'>" + filterRow[i]["DocumentTypeHeader"].ToString() + filterRow[i]["DocumentYear"].ToString() + Convert.ToInt32(filterRow[i]["DocumentMonth"]).ToString("00") + "/" + Convert.ToInt32(filterRow[i]["DocumentNumber"]).ToString("000000") + "</td>";
+                        tbl += "<td align='left'>" + System.Web.HttpUtility.HtmlEncode(filterRow[i]["DocumentTypeHeader"].ToString()) + filterRow[i]["DocumentYear"].ToString() + Convert.ToInt32(filterRow[i]["DocumentMonth"]).ToString("00") + "/" + Convert.ToInt32(filterRow[i]["DocumentNumber"]).ToString("000000") + "</td>";
                         tbl += "<td align='left'>" + Convert.ToDateTime(filterRow[i]["DocumentDate"]).ToString("dd/MM/yyyy", new CultureInfo("en-GB")) + "</td>";
                         tbl += "<td align='left'>&nbsp;</td>";
                         tbl += "<td align='right'>" + ProductAmount.ToString("#,##0") + "</td>";

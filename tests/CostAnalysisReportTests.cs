@@ -76,11 +76,11 @@ public class CostAnalysisReportTests
         Assert.Equal(new[]
         {
             "D01 : ครัว",
-            "M001|MD01 : ผัก|แครอท|กิโลกรัม|2|50.00|100.00",
-            "M001|MD01 : ผัก|แครอท|กิโลกรัม|1|50.00|50.00",
+            "M001|MD01 : ผัก &amp; ผลไม้|แครอท|กิโลกรัม|2|50.00|100.00",
+            "M001|MD01 : ผัก &amp; ผลไม้|แครอท|กิโลกรัม|1|50.00|50.00",
             "ยอดรวม|150.00",
             "D02 : บาร์",
-            "M001|MD01 : ผัก|แครอท|กิโลกรัม|3|50.00|150.00",
+            "M001|MD01 : ผัก &amp; ผลไม้|แครอท|กิโลกรัม|3|50.00|150.00",
             "ยอดรวม|150.00",
             "ยอดรวมทั้งสิ้น|300.00",
         }, await this.Search("-1", "แครอท"));
@@ -104,7 +104,7 @@ public class CostAnalysisReportTests
         string number = "TO" + month.ToString("yyyyMM") + "/";
         Assert.Equal(new[]
         {
-            "M001&nbsp;&nbsp;&nbsp;MD01 : ผัก&nbsp;&nbsp;&nbsp;แครอท&nbsp;&nbsp;&nbsp;กิโลกรัม",
+            "M001&nbsp;&nbsp;&nbsp;MD01 : ผัก &amp; ผลไม้&nbsp;&nbsp;&nbsp;แครอท&nbsp;&nbsp;&nbsp;กิโลกรัม",
             number + "000001|" + month.ToString("dd/MM/yyyy") + "|&nbsp;|2|100.00|50.00",
             number + "000003|" + month.AddDays(1).ToString("dd/MM/yyyy") + "|&nbsp;|1|50.00|50.00",
             "ยอดรวม|3|150.00|100.00",

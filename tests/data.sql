@@ -6,7 +6,7 @@ SET @m = DATE_FORMAT(CURDATE(), '%Y-%m-01'), @prev = DATE_FORMAT(CURDATE(), '%Y-
 INSERT INTO productlevel VALUES (1, 'คลังกลาง', 2, 0), (2, 'คลังสาขา', 1, 0), (3, 'คลังปิด', 3, 1);
 INSERT INTO department VALUES ('D01', 'ครัว', 0), ('D02', 'บาร์', 0), ('D03', 'แผนกเลิกใช้', 1);
 INSERT INTO documenttype VALUES (1, 1, 1, 'RC', 1), (1, 1, 2, 'RC', 1), (2, 1, 1, 'RV', 1), (6, 1, 1, 'TO', 0), (6, 1, 2, 'TO', 0), (7, 1, 2, 'AJ', 0);
-INSERT INTO materialdept VALUES (1, 'MD01', 'ผัก'), (2, 'MD02', 'เครื่องดื่ม');
+INSERT INTO materialdept VALUES (1, 'MD01', 'ผัก & ผลไม้'), (2, 'MD02', 'เครื่องดื่ม');
 INSERT INTO materials VALUES (1, 'M001', 'แครอท', 1), (2, 'M002', 'น้ำส้ม', 2), (3, 'M003', 'กะหล่ำ', 1);
 -- kilogram (10) of 1000 grams (11); box (20) of 12 bottles (21)
 INSERT INTO unitratio VALUES (10, 11, 1000), (20, 21, 12);
