@@ -88,7 +88,7 @@ public class Inventory_CostAnalysisReport : System.Web.UI.Page
                 InvId = Convert.ToInt32(Request.QueryString["InvenID"]);
             }
 
-            if ((Convert.ToString(Request.QueryString["InvenID"]) == "1"))
+            if (Request.QueryString["InvenID"] == "1")
             {
                 this.headHQOrBranch = 0;
             }
